@@ -179,17 +179,17 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
             switch (environment)
             {
                 case EEnvironmentType.UAT:
-                    // GetInt32 throws unless its upper bound exceeds its lower bound, so the array
-                    // must hold at least two entries.
-                    int uatIndex = RandomNumberGenerator.GetInt32(0, TorritixServerAccessProvider.Instance.UATHeartBeatAccessCard.Length - 1);
+                    // GetInt32's upper bound is exclusive, so every entry of the array can be
+                    // chosen.
+                    int uatIndex = RandomNumberGenerator.GetInt32(0, TorritixServerAccessProvider.Instance.UATHeartBeatAccessCard.Length);
                     return TorritixServerAccessProvider.Instance.UATHeartBeatAccessCard[uatIndex];
 
                 case EEnvironmentType.PROD:
-                    int prodIndex = RandomNumberGenerator.GetInt32(0, TorritixServerAccessProvider.Instance.PRODHeartBeatAccessCard.Length - 1);
+                    int prodIndex = RandomNumberGenerator.GetInt32(0, TorritixServerAccessProvider.Instance.PRODHeartBeatAccessCard.Length);
                     return TorritixServerAccessProvider.Instance.PRODHeartBeatAccessCard[prodIndex];
 
                 default: //EEnvironmentType.SIT
-                    int sitIndex = RandomNumberGenerator.GetInt32(0, TorritixServerAccessProvider.Instance.SITHeartBeatAccessCard.Length - 1);
+                    int sitIndex = RandomNumberGenerator.GetInt32(0, TorritixServerAccessProvider.Instance.SITHeartBeatAccessCard.Length);
                     return TorritixServerAccessProvider.Instance.SITHeartBeatAccessCard[sitIndex];
             }
         }
@@ -207,17 +207,17 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
             switch (environment)
             {
                 case EEnvironmentType.UAT:
-                    // The key array needs at least two entries, or GetInt32 throws because its
-                    // upper bound must be greater than zero.
-                    int uatIndex = RandomNumberGenerator.GetInt32(0, TorritixServerAccessProvider.Instance.UATHeartBeatEApiKey.Length - 1);
+                    // The upper bound is the array length, so every key can be chosen, the last
+                    // one included.
+                    int uatIndex = RandomNumberGenerator.GetInt32(0, TorritixServerAccessProvider.Instance.UATHeartBeatEApiKey.Length);
                     return TorritixServerAccessProvider.Instance.UATHeartBeatEApiKey[uatIndex];
 
                 case EEnvironmentType.PROD:
-                    int prodIndex = RandomNumberGenerator.GetInt32(0, TorritixServerAccessProvider.Instance.PRODHeartBeatEApiKey.Length - 1);
+                    int prodIndex = RandomNumberGenerator.GetInt32(0, TorritixServerAccessProvider.Instance.PRODHeartBeatEApiKey.Length);
                     return TorritixServerAccessProvider.Instance.PRODHeartBeatEApiKey[prodIndex];
 
                 default: //EEnvironmentType.SIT
-                    int sitIndex = RandomNumberGenerator.GetInt32(0, TorritixServerAccessProvider.Instance.SITHeartBeatEApiKey.Length - 1);
+                    int sitIndex = RandomNumberGenerator.GetInt32(0, TorritixServerAccessProvider.Instance.SITHeartBeatEApiKey.Length);
                     return TorritixServerAccessProvider.Instance.SITHeartBeatEApiKey[sitIndex];
             }
         }

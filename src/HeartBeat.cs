@@ -971,7 +971,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
             }
             if (ddvSummaryInfo.Hardware_Info.AvailMem_256_512MB_Pct == 0)
             {
-                availMem = 265;
+                availMem = 256;
             }
             if (ddvSummaryInfo.Hardware_Info.AvailMem_512_768MB_Pct == 0)
             {

@@ -299,9 +299,8 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                     if (IfValidFileFormat(path, System.IO.Path.Combine(installDetails.ProgramDataDir, "reports"), out newPath))
                     {
                         var filename = Path.GetFileName(newPath);
-                        // The source path is copied even when a new zip was produced, only under
-                        // the new zip's file name.
-                        FileUtility.CopyFile(path, Path.Combine(sourceDir, filename));
+                        // A non-zip file is copied as the zip that IfValidFileFormat made of it.
+                        FileUtility.CopyFile(newPath, Path.Combine(sourceDir, filename));
                     }
                 }
 

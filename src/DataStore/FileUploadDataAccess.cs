@@ -150,10 +150,10 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.DataStore
             {
                 Logger.Debug("Executing GetFileUploadDetails");
                 UnitOfWork.BeginTransaction();
-                // Picks the most recently modified successful full system report among log
-                // uploads; failed or pending ones are ignored.
+                // Picks the most recently modified successful full system report among full
+                // system info uploads; failed or pending ones are ignored.
                 FileUploadDetails fileUploadDetail = UnitOfWork.Repository<FileUploadDetails>().Read()
-                    .Where(x => x.UploadType == EUploadType.Logs.ToString() &&
+                    .Where(x => x.UploadType == EUploadType.FullSysInfo.ToString() &&
                         x.FileType == EUploadFileType.FullSysInfo.ToString() &&
                         x.UploadStatus == EUploadStatus.Success.ToString())
                     .OrderByDescending(x => x.ModifiedTime)
@@ -229,8 +229,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.DataStore
         /// <param name="fusDetails"></param>
         private void CreateFileUploadDetails(FusDetails fusDetails)
         {
-            // New rows take StatusDescription from Description, while updates take it from
-            // Message.
+            // New rows take StatusDescription from Message, as updates do.
             FileUploadDetails fileUploadDetails = new FileUploadDetails();
             fileUploadDetails.UploadType = fusDetails.UploadType.ToString();
             fileUploadDetails.FileName = fusDetails.FileName;
@@ -239,7 +238,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.DataStore
             fileUploadDetails.FileType = fusDetails.FileType.ToString();
             fileUploadDetails.UploadStatus = fusDetails.UploadStatus.ToString();
             fileUploadDetails.StatusCode = fusDetails.StatusCode;
-            fileUploadDetails.StatusDescription = fusDetails.Description;
+            fileUploadDetails.StatusDescription = fusDetails.Message;
             fileUploadDetails.BatchId = fusDetails.BatchId;
             fileUploadDetails.CreationTime = DateTime.Now.ToUnixTimeStamp();
             fileUploadDetails.ModifiedTime = DateTime.Now.ToUnixTimeStamp();
