@@ -83,8 +83,9 @@ namespace Torritix.SupportAssist.Client.Utilities
     }
 
     /// <summary>
-    /// Talks to the client's other programs. The data vault's collector program and its summary
-    /// arguments are the settings DataVaultCollector and DataVaultCollectorArguments.
+    /// Talks to the client's other programs. The data vault's collector program (a path relative to
+    /// the current directory) and its summary arguments are the settings DataVaultCollector and
+    /// DataVaultCollectorArguments.
     /// </summary>
     public class ApplicationUtility : IApplicationUtility
     {
@@ -109,7 +110,7 @@ namespace Torritix.SupportAssist.Client.Utilities
                 _logger.Error("No data vault collector is configured");
                 return;
             }
-            var startInfo = new ProcessStartInfo(Path.Combine(AppContext.BaseDirectory, collector), _configuration["DataVaultCollectorArguments"] ?? string.Empty)
+            var startInfo = new ProcessStartInfo(Path.GetFullPath(collector), _configuration["DataVaultCollectorArguments"] ?? string.Empty)
             {
                 UseShellExecute = false
             };
