@@ -64,8 +64,10 @@ namespace Torritix.SupportAssist.Client.RestFramework
             {
                 using (var request = new HttpRequestMessage(new HttpMethod(verb.ToString().ToUpperInvariant()), uri) { Content = content })
                 {
+                    // A header of the additional set replaces one of the same name in the first set.
                     foreach (var header in (headers ?? new Dictionary<string, string>()).Concat(additionalHeaders ?? new Dictionary<string, string>()))
                     {
+                        request.Headers.Remove(header.Key);
                         request.Headers.TryAddWithoutValidation(header.Key, header.Value ?? string.Empty);
                     }
                     using (HttpResponseMessage response = _httpClient.Send(request))

@@ -21,8 +21,8 @@ namespace Torritix.SupportAssist.Client.Utilities
     }
 
     /// <summary>
-    /// Reads the client's values from the Windows registry. Where there is no registry (the
-    /// runtime throws PlatformNotSupportedException), every read gives no value.
+    /// Reads the client's values from the Windows registry. Where there is no registry (on Linux
+    /// the runtime has none to open), every read gives no value.
     /// </summary>
     public class RegistryUtility : IRegistryUtility
     {
@@ -110,18 +110,25 @@ namespace Torritix.SupportAssist.Client.Utilities
                 _logger.Error("No data vault collector is configured");
                 return;
             }
-            var startInfo = new ProcessStartInfo(Path.GetFullPath(collector), _configuration["DataVaultCollectorArguments"] ?? string.Empty)
+            try
             {
-                UseShellExecute = false
-            };
-            using (Process process = Process.Start(startInfo))
-            {
-                if (!process.WaitForExit(CollectorTimeoutMilliseconds))
+                var startInfo = new ProcessStartInfo(Path.GetFullPath(collector), _configuration["DataVaultCollectorArguments"] ?? string.Empty)
                 {
-                    _logger.Error("The data vault collector did not finish in time");
-                    return;
+                    UseShellExecute = false
+                };
+                using (Process process = Process.Start(startInfo))
+                {
+                    if (!process.WaitForExit(CollectorTimeoutMilliseconds))
+                    {
+                        _logger.Error("The data vault collector did not finish in time");
+                        return;
+                    }
+                    _logger.Info($"Data vault summary generated, exit code {process.ExitCode}");
                 }
-                _logger.Info($"Data vault summary generated, exit code {process.ExitCode}");
+            }
+            catch (Exception ex)
+            {
+                _logger.Error("Unable to run the data vault collector: " + ex.Message);
             }
         }
     }
