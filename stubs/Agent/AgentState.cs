@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;
 using Torritix.SupportAssist.Client.DomainModel;
 
@@ -121,12 +122,7 @@ namespace Agent
                 install.InstallBinDir = MakeAbsolute(install.InstallBinDir, state.DataFolder);
             }
 
-            // Names in the file may be written in any letter case.
-            state.AppSettings = new Dictionary<string, string>(state.AppSettings ?? NewDictionary<string>(), StringComparer.OrdinalIgnoreCase);
-            state.Preferences = new Dictionary<string, string>(state.Preferences ?? NewDictionary<string>(), StringComparer.OrdinalIgnoreCase);
-            state.FeatureStates = new Dictionary<string, bool>(state.FeatureStates ?? NewDictionary<bool>(), StringComparer.OrdinalIgnoreCase);
-            state.ControlLogic = new Dictionary<string, bool>(state.ControlLogic ?? NewDictionary<bool>(), StringComparer.OrdinalIgnoreCase);
-            state.CheckSums = new Dictionary<string, string>(state.CheckSums ?? NewDictionary<string>(), StringComparer.OrdinalIgnoreCase);
+            state.UseCaseInsensitiveNames();
 
             if (!Directory.Exists(state.DataFolder) && !string.IsNullOrEmpty(state.SeedFolder) && Directory.Exists(state.SeedFolder))
             {
@@ -139,6 +135,46 @@ namespace Agent
         /// Copies the seed folder into the data folder and lays out the OOBE files the way the
         /// plugin looks for them.
         /// </summary>
+        /// <summary>
+        /// A copy of the state with the field at the dotted path (such as DeviceDetails.InstallID)
+        /// set to the JSON value; a value that is not JSON is taken as a string.
+        /// </summary>
+        public AgentState With(string path, string value)
+        {
+            JsonNode root = JsonSerializer.SerializeToNode(this, JsonOptions);
+            string[] names = path.Split('.');
+            JsonNode parent = root;
+            foreach (string name in names[..^1])
+            {
+                parent = parent[name] ??= new JsonObject();
+            }
+            JsonNode node;
+            try
+            {
+                node = JsonNode.Parse(value);
+            }
+            catch (JsonException)
+            {
+                node = JsonValue.Create(value);
+            }
+            parent[names[^1]] = node;
+            AgentState state = root.Deserialize<AgentState>(JsonOptions);
+            state.UseCaseInsensitiveNames();
+            return state;
+        }
+
+        /// <summary>
+        /// Names in the file may be written in any letter case.
+        /// </summary>
+        private void UseCaseInsensitiveNames()
+        {
+            AppSettings = new Dictionary<string, string>(AppSettings ?? NewDictionary<string>(), StringComparer.OrdinalIgnoreCase);
+            Preferences = new Dictionary<string, string>(Preferences ?? NewDictionary<string>(), StringComparer.OrdinalIgnoreCase);
+            FeatureStates = new Dictionary<string, bool>(FeatureStates ?? NewDictionary<bool>(), StringComparer.OrdinalIgnoreCase);
+            ControlLogic = new Dictionary<string, bool>(ControlLogic ?? NewDictionary<bool>(), StringComparer.OrdinalIgnoreCase);
+            CheckSums = new Dictionary<string, string>(CheckSums ?? NewDictionary<string>(), StringComparer.OrdinalIgnoreCase);
+        }
+
         private static void Seed(string seedFolder, string dataFolder)
         {
             CopyFolder(seedFolder, dataFolder);

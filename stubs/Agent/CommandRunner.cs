@@ -39,6 +39,7 @@ namespace Agent
             ("records", "the plugin's upload records (FileUploadDataStore.db)"),
             ("settings", "the state's AppSettings and CheckSums"),
             ("set <AppSettingName> <value>", "change an app setting"),
+            ("state <Field.Path> <json>", "change a field of the state, such as DeviceDetails.InstallID \"\" or AutoUpgradeAllowed true"),
             ("help", "this list"),
             ("quit", "stop the agent")
         };
@@ -153,6 +154,10 @@ namespace Agent
                     return true;
                 case "set" when args.Count >= 2 && TryParse(args[0], out EAppSetting setting):
                     await _agent.CentralDataStore.SaveAppSettingValueAsync(setting, string.Join(" ", args.Skip(1)));
+                    Print(true);
+                    return true;
+                case "state" when args.Count >= 2:
+                    _agent.State = _agent.State.With(args[0], string.Join(" ", args.Skip(1)));
                     Print(true);
                     return true;
                 case "help" when args.Count == 0:

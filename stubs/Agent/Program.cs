@@ -2,14 +2,16 @@
 // stand-in, not the real agent.
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Torritix.SupportAssist.Client.Plugin.FileUploads;
 
 namespace Agent
 {
     /// <summary>
-    /// Entry point: <c>Agent &lt;state.json&gt;</c> loads the state, starts the plugin in the data
-    /// folder and runs the commands read from standard input. The plugin logs to standard error;
+    /// Entry point: <c>Agent &lt;state.json&gt; [Field.Path=json ...]</c> loads the state, changes the
+    /// given fields (such as SubClientType=Commercial), starts the plugin in the data folder and runs
+    /// the commands read from standard input. The plugin logs to standard error;
     /// standard output holds only "started" and the results.
     /// </summary>
     public static class Program
@@ -19,13 +21,17 @@ namespace Agent
         /// </summary>
         public static async Task<int> Main(string[] args)
         {
-            if (args.Length != 1)
+            if (args.Length == 0 || args.Skip(1).Any(a => a.IndexOf('=') <= 0))
             {
-                Console.Error.WriteLine("usage: Agent <state.json>");
+                Console.Error.WriteLine("usage: Agent <state.json> [Field.Path=json ...]");
                 return 2;
             }
 
             AgentState state = AgentState.Load(args[0]);
+            foreach (string change in args.Skip(1))
+            {
+                state = state.With(change[..change.IndexOf('=')], change[(change.IndexOf('=') + 1)..]);
+            }
             Directory.CreateDirectory(state.DataFolder);
             // The plugin keeps FileUploadDataStore.db in the current folder and reads the OOBE data
             // from the relative folder "oobe" (see AgentState), so the agent works in the data folder.
