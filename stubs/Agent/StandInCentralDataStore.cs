@@ -1,6 +1,5 @@
 // Stand-in of the agent's central data store plugin (ICentralDataStore); a stand-in, not the real
 // data store: it answers from the agent's state and keeps what is saved there.
-using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Torritix.SupportAssist.Client.AgentContracts;
@@ -87,7 +86,6 @@ namespace Agent
             AgentState state = State;
             lock (_saveLock)
             {
-                state.AppSettings ??= new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                 state.AppSettings[setting.ToString()] = value;
             }
             return Task.CompletedTask;
@@ -137,7 +135,6 @@ namespace Agent
             {
                 lock (_saveLock)
                 {
-                    state.CheckSums ??= new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                     state.CheckSums[checkSumDetails.Type] = checkSumDetails.CheckSumValue;
                 }
             }
@@ -166,7 +163,7 @@ namespace Agent
         {
             lock (_saveLock)
             {
-                return values != null && values.TryGetValue(name, out string value) ? value : null;
+                return values.TryGetValue(name, out string value) ? value : null;
             }
         }
     }

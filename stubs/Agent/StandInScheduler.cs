@@ -48,20 +48,6 @@ namespace Agent
         }
 
         /// <summary>
-        /// The next due time of each registered job (a copy).
-        /// </summary>
-        public IReadOnlyDictionary<string, DateTime> DueTimes
-        {
-            get
-            {
-                lock (_lock)
-                {
-                    return new Dictionary<string, DateTime>(_dueTimes);
-                }
-            }
-        }
-
-        /// <summary>
         /// Removes the job.
         /// </summary>
         public Task UnRegisterAsync(string jobName)
