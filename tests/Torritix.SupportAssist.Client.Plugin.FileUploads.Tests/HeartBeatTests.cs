@@ -184,7 +184,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
 
             if (autoUpgradeAllowed)
             {
-                SpinWait.SpinUntil(() => File.Exists(upgradeLog), TimeSpan.FromSeconds(10));
+                SpinWait.SpinUntil(() => File.Exists(upgradeLog) && File.ReadAllText(upgradeLog).Contains('\n'), TimeSpan.FromSeconds(10));
                 Assert.EndsWith("started with: AutoUpgrade", File.ReadAllText(upgradeLog).Trim());
                 Assert.Equal(("abc123", "old"), (_fixture.State.AppSettings["Highchecksum"], _fixture.State.CheckSums["SupportAssistCatalog"]));
             }
