@@ -5,6 +5,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Threading;
 using Agent;
 using Backend;
 using Microsoft.AspNetCore.Builder;
@@ -101,6 +102,11 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
             string folder = Path.Combine(Store, kind.Contains('/') || kind == "clientinfo" ? kind : Path.Combine("uploads", kind));
             return Directory.Exists(folder) ? Directory.GetDirectories(folder).OrderBy(x => x).ToList() : new List<string>();
         }
+
+        /// <summary>
+        /// Packages are named by the second they are built in; two in one second would share a zip.
+        /// </summary>
+        public static void NextSecond() => Thread.Sleep(1100);
 
         /// <summary>
         /// The request headers the backend stored in the folder.

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using Torritix.SupportAssist.Client.DomainModel;
 using Xunit;
@@ -25,11 +24,6 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
         }
 
         private FileUpload Plugin => _fixture.FileUpload;
-
-        /// <summary>
-        /// Packages are named by the second they are built in; two in one second would share a zip.
-        /// </summary>
-        private static void NextSecond() => Thread.Sleep(1100);
 
         private static void AssertUploaded(FusDetails result, string folder, string uploadType, string authToken)
         {
@@ -90,7 +84,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
             }
             Assert.Equal(EUploadFileType.UserCollection, Assert.Single(_fixture.Records).FileType);
 
-            NextSecond();
+            AgentFixture.NextSecond();
             string large = Path.Combine(_fixture.State.DataFolder, "userfiles", "large.bin");
             File.WriteAllBytes(large, Enumerable.Range(0, 6 * 1024 * 1024).Select(_ => (byte)Random.Shared.Next(256)).ToArray());
             FusDetails refused = await Plugin.UploadUserCollectionAsync(new List<string> { large });
@@ -112,7 +106,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
             Assert.Superset(new HashSet<string> { "ClickStream/clickstream_20260301.txt", "Driver/driver_20260301.txt", "Survey/survey_20260301.json" }, AgentFixture.ZipEntries(folder).ToHashSet());
             Assert.Empty(Directory.GetFiles(clickData, "*", SearchOption.AllDirectories));
 
-            NextSecond();
+            AgentFixture.NextSecond();
             File.WriteAllText(Path.Combine(clickData, "ClickStream", "clickstream_20261214.txt"), "click");
             _fixture.Agent.RaiseEvent("PeriodicClickFeedUpload");
 
@@ -155,7 +149,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
         {
             await Plugin.UploadTpmFailureDebugLogsAsync();
             string timeStamp = _fixture.State.AppSettings["TpmFailureLogsLastCollectionTimestamp"];
-            NextSecond();
+            AgentFixture.NextSecond();
             await Plugin.UploadTpmFailureDebugLogsAsync();
 
             Assert.Single(_fixture.Received("logs"));
@@ -169,7 +163,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
             string alertFile = Path.Combine(_fixture.State.InstallDetails.ProgramDataDDVDir, "ABC1234_DCSA_Alerts_1.xml");
 
             FusDetails plain = await Plugin.UploadAlertFilesAsync(string.Empty, EEventSource.Ddv, alertFile);
-            NextSecond();
+            AgentFixture.NextSecond();
             FusDetails archived = await Plugin.UploadAlertFilesAsync(string.Empty, EEventSource.DdvSilent, alertFile, true);
             FusDetails again = await Plugin.UploadAlertFilesAsync(plain.BatchId, EEventSource.Ddv, alertFile);
 
@@ -203,7 +197,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
 
             Assert.Null((await Plugin.UploadFullSysInfoAsync(sysInfo, true)).FusId);
             FusDetails full = await Plugin.UploadFullSysInfoAsync(sysInfo, false);
-            NextSecond();
+            AgentFixture.NextSecond();
             FusDetails patch = await Plugin.UploadFullSysInfoAsync(sysInfo, true);
 
             var folders = _fixture.Received("fullsysinfo");

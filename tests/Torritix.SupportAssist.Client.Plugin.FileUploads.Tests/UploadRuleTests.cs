@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using Agent;
@@ -34,10 +33,10 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
             _fixture.State.ControlLogic["UploadCollectionPeriodic"] = false;
 
             Assert.True((await Plugin.UploadPeriodicCollectionAsync()).Status);
-            Thread.Sleep(1100);
+            AgentFixture.NextSecond();
             FusDetails refused = await Plugin.UploadPeriodicCollectionAsync();
             _fixture.State.AccessToken = "user-token";
-            Thread.Sleep(1100);
+            AgentFixture.NextSecond();
             FusDetails signedIn = await Plugin.UploadPeriodicCollectionAsync();
 
             Assert.Equal((false, null), (refused.Status, refused.ErrorNumber));
