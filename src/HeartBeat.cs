@@ -633,14 +633,20 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
         }
 
         /// <summary>
-        /// Builds the payload on the shared Message object. Fields set by earlier calls stay on it,
-        /// because Message, Description, bsodCount and the alert flags are instance state that is
-        /// never reset here. Returns null on any error, and that null is then posted.
+        /// Builds the payload on the Message object, starting from an empty message and description,
+        /// with the BSOD count and the alert flags cleared. Returns null on any error, and that null
+        /// is then posted.
         /// </summary>
         private dynamic CreateJsonHeartBeat(HBRequestDetails hbRequestDetail, DMSA.DCSA_Summary_Log ddvSummaryInfos)
         {
             ddvSummaryInfo = ddvSummaryInfos;
             this.hbRequestDetails = hbRequestDetail;
+            ((IDictionary<string, object>)Message).Clear();
+            Message.MetaData = new ExpandoObject();
+            Description.Clear();
+            bsodCount = 0;
+            HasCriticalAlert = false;
+            IsEnabled = false;
             try
             {
                 _logger.Debug("Creating the Heartbeat Json request object");

@@ -11,8 +11,7 @@ using Xunit;
 namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
 {
     /// <summary>
-    /// The heartbeat job, and its rules through a new HeartBeat each (the job's own instance keeps
-    /// what earlier heartbeats put in its message).
+    /// The heartbeat job and its rules, through the plugin's own heartbeat as the agent starts it.
     /// </summary>
     [Collection("Agent")]
     public class HeartBeatTests
@@ -29,12 +28,12 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
         private List<string> Sent => _fixture.Received("heartbeat/install-0001");
 
         /// <summary>
-        /// A heartbeat from a new HeartBeat, with no data-vault summary and no scans unless a test adds them.
+        /// A heartbeat of the plugin's own, due unless a test set the last one's time.
         /// </summary>
         private async Task<JsonNode> SendAsync(bool uploadSetting = true)
         {
             int before = Sent.Count;
-            Assert.True(await new HeartBeat(_fixture.Agent).UploadHeartBeatAsync(uploadSetting));
+            Assert.True(await _fixture.FileUpload.ProcessHeartBeatAsync(uploadSetting));
             return Sent.Count > before ? AgentFixture.Body(Sent.Last(), "message.json") : null;
         }
 
@@ -61,8 +60,12 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
         }
 
         [Fact]
-        public async Task WithTheUploadSettingOffOnlyTheMinimalMetadataIsSent()
+        public async Task EachHeartBeatStartsFromAnEmptyMessage()
         {
+            string description = (string)(await SendAsync())["MetaData"]["Description"];
+            _fixture.State.AppSettings["HeartBeatLastScanUnixTime"] = "";
+            Assert.Equal(description, (string)(await SendAsync())["MetaData"]["Description"]);
+            _fixture.State.AppSettings["HeartBeatLastScanUnixTime"] = "";
             JsonNode message = await SendAsync(uploadSetting: false);
 
             Assert.Equal(new[] { "EULA", "InstallID", "SchemaVersion", "UTCDate" }, message["MetaData"].AsObject().Select(x => x.Key).OrderBy(x => x));
@@ -74,13 +77,13 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
         public async Task NothingIsSentWithoutInstallIdOrOutsideTheRenewablePeriod()
         {
             _fixture.State.DeviceDetails.InstallID = null;
-            Assert.False(await new HeartBeat(_fixture.Agent).UploadHeartBeatAsync(true));
+            Assert.False(await _fixture.FileUpload.ProcessHeartBeatAsync(true));
 
             _fixture.State.DeviceDetails.InstallID = "install-0001";
             _fixture.State.FeatureStates["RenewablePeriodFlow"] = true;
             _fixture.State.ControlLogic["RenewablePeriodFlow"] = false;
             _fixture.State.AppSettings["HeartBeatLastScanUnixTime"] = DateTimeOffset.UtcNow.AddHours(-25).ToUnixTimeSeconds().ToString();
-            Assert.False(await new HeartBeat(_fixture.Agent).UploadHeartBeatAsync(true));
+            Assert.False(await _fixture.FileUpload.ProcessHeartBeatAsync(true));
 
             Assert.Empty(Sent);
         }
