@@ -132,10 +132,6 @@ namespace Agent
         }
 
         /// <summary>
-        /// Copies the seed folder into the data folder and lays out the OOBE files the way the
-        /// plugin looks for them.
-        /// </summary>
-        /// <summary>
         /// A copy of the state with the field at the dotted path (such as DeviceDetails.InstallID)
         /// set to the JSON value; a value that is not JSON is taken as a string.
         /// </summary>

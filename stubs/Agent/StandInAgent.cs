@@ -57,9 +57,6 @@ namespace Agent
         /// <summary>The shared plugin stand-in.</summary>
         public StandInSharedPlugin SharedPlugin { get; }
 
-        /// <summary>The FileUpload plugin once started with <see cref="StartFileUpload"/>; null before.</summary>
-        public IFileUpload FileUpload { get; private set; }
-
         /// <summary>
         /// Creates the plugin the way the agent does, starts it and waits until its start has
         /// finished (its last step subscribes to "UploadFailedCollections"), then 200 ms more.
@@ -70,7 +67,6 @@ namespace Agent
         {
             int handlersBefore = agent.HandlerCount(LastStartEvent);
             var fileUpload = new FileUpload(agent);
-            agent.FileUpload = fileUpload;
             fileUpload.OnStartPlugin();
 
             DateTime deadline = DateTime.UtcNow + timeout;
@@ -142,8 +138,7 @@ namespace Agent
         }
 
         /// <summary>
-        /// The stand-in plugin that publishes the given interface, the started FileUpload plugin
-        /// for <see cref="IFileUpload"/>, or null.
+        /// The stand-in plugin that publishes the given interface, or null.
         /// </summary>
         public object GetLoadedPlugin(Type publishedInterface)
         {
@@ -170,10 +165,6 @@ namespace Agent
             if (publishedInterface == typeof(ISharedPlugin))
             {
                 return SharedPlugin;
-            }
-            if (publishedInterface == typeof(IFileUpload))
-            {
-                return FileUpload;
             }
             return null;
         }

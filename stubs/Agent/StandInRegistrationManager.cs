@@ -25,11 +25,6 @@ namespace Agent
         }
 
         /// <summary>
-        /// The client version last sent with <see cref="UpdateVersionAsync"/>; null before.
-        /// </summary>
-        public string RegisteredVersion { get; set; }
-
-        /// <summary>
         /// Stores a new anonymous registration when State.Registration is missing or has no id;
         /// always succeeds.
         /// </summary>
@@ -47,11 +42,10 @@ namespace Agent
         }
 
         /// <summary>
-        /// Records State.InstallDetails.Version in <see cref="RegisteredVersion"/>.
+        /// Does nothing; the registration service is not here.
         /// </summary>
         public Task UpdateVersionAsync()
         {
-            RegisteredVersion = _agent.State.InstallDetails?.Version;
             return Task.CompletedTask;
         }
     }

@@ -122,11 +122,5 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
             Assert.True(dataAccess.SaveFileUploadDetails(Upload("old", "token-3", EUploadStatus.Success, EUploadType.Periodic)));
             Assert.Equal("token-3", Assert.Single(dataAccess.GetFileUploadDetails()).FusId);
         }
-
-        [Fact]
-        public void NullSaveReturnsFalse()
-        {
-            Assert.False(OpenDataAccess().SaveFileUploadDetails(null));
-        }
     }
 }

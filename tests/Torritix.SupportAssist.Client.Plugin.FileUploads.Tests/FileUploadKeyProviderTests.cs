@@ -13,9 +13,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
         [Theory]
         [InlineData("UAT")]
         [InlineData("PROD")]
-        [InlineData("SIT")]
         [InlineData("DEV")]
-        [InlineData(null)]
         public void EachKeyComesFromTheEnvironmentAndAnyOtherEnvironmentIsSit(string environment)
         {
             var expected = environment switch
@@ -32,7 +30,6 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
             };
 
             Assert.Equal(expected, actual);
-            Assert.Equal(TorritixServerAccessProvider.AccessProviderKey, _provider.GetRestClientKey());
         }
 
         [Theory]

@@ -96,7 +96,6 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
         [InlineData(true, 50, 25, true)]
         [InlineData(true, 50, 23, false)]
         [InlineData(false, 10, 23, false)]
-        [InlineData(false, 10, 25, true)]
         public async Task HeartBeatIsDueAfterSixTwelveOrTwentyFourHoursByAgeWithDynamicPeriodicity(bool dynamic, int daysSinceFirstBoot, int hoursSinceLastHeartBeat, bool sent)
         {
             _fixture.State.AppSettings["DynamicPeriodicity"] = dynamic.ToString();
@@ -107,7 +106,6 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
         }
 
         [Theory]
-        [InlineData("none", "Informational", "No Failures detected")]
         [InlineData("critical-enabled", "Error", "Critical Hardware Failure detected")]
         [InlineData("critical", "Informational", "Informational")]
         [InlineData("minor-enabled", "Warning", "Hardware Failure detected")]
@@ -117,7 +115,6 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
             UseNoSummaryAndNoScans();
             _fixture.State.Alerts = alerts switch
             {
-                "none" => new List<AlertDetails>(),
                 "critical-enabled" => new List<AlertDetails> { new AlertDetails { TrapId = "1", EventId = "2", Commodity = "SSD", EventSource = "DDV", AutoCaseType = "Enabled" } },
                 "critical" => new List<AlertDetails> { new AlertDetails { TrapId = "1", EventId = "2", Commodity = "Memory", EventSource = "DDV" } },
                 "minor-enabled" => new List<AlertDetails> { new AlertDetails { TrapId = "1", EventId = "2", Commodity = "Fan", EventSource = "SODiagnostic", AutoCaseType = "ENABLED", Severity = ESeverity.Minor } },

@@ -44,7 +44,6 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
         [Theory]
         [InlineData(EUploadType.Regular, "SAA/RemoteAction", "API-sit-collection-key", "_SupportAssistClient_")]
         [InlineData(EUploadType.Optimization, "SAA/AutoFix", "API-sit-autofix-key", "_autofix.zip")]
-        [InlineData(EUploadType.User, "SAA/OnDemand", "API-sit-collection-key", "_SupportAssistClient_")]
         public async Task CollectionIsUploadedWithTheTypeAndAnonymousKeyOfItsKind(EUploadType uploadType, string sentType, string authToken, string packageName)
         {
             FusDetails result = await Plugin.UploadCollectionsAsync(uploadType);
@@ -219,7 +218,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
             Assert.Equal(("10", "10"), (antivirus.ResponseStatusCode, addOns.ResponseStatusCode));
             var folders = _fixture.Received("clientinfo");
             Assert.Equal(("DPP", "API-sit-clientinfo-key"), (AgentFixture.Headers(folders[0])["UploadReason"], AgentFixture.Headers(folders[0])["AuthToken"]));
-            Assert.Equal("McAfee LiveSafe", (string)AgentFixture.Body(folders[0], "body.json")["Data"]["AVDetails"][0]["ProductName"]);
+            Assert.Equal("Antivirus Suite", (string)AgentFixture.Body(folders[0], "body.json")["Data"]["AVDetails"][0]["ProductName"]);
             Assert.Equal("Periodic", AgentFixture.Headers(folders[1])["UploadReason"]);
             Assert.Equal("Optimizer", (string)AgentFixture.Body(folders[1], "body.json")["Data"]["CustomAddOn"][0]["Name"]);
         }

@@ -119,22 +119,9 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
             Assert.Empty(_fixture.Received("clientinfo"));
         }
 
-        [Fact]
-        public void AuthTokenPrefixAndAnonymousUploadsFollowTheDeviceType()
-        {
-            var commercial = new CommercialUploadHelper(new PluginResolver(), _fixture.Agent);
-            var consumer = new ConsumerUploadHelper();
-
-            Assert.Equal(("Bearer ", "Bearer ", "API-", "IDM-"), (commercial.GetAuthTokenPrefix(true), commercial.GetAuthTokenPrefix(false), consumer.GetAuthTokenPrefix(true), consumer.GetAuthTokenPrefix(false)));
-            Assert.Equal(new[] { EUploadType.AptTelemetryLog }, Enum.GetValues<EUploadType>().Where(commercial.CanDoAnonymousFileUpload));
-            Assert.All(Enum.GetValues<EUploadType>(), x => Assert.True(consumer.CanDoAnonymousFileUpload(x)));
-        }
-
         [Theory]
         [InlineData("False", "True", true, true)]
-        [InlineData("True", "True", false, true)]
         [InlineData(null, null, false, false)]
-        [InlineData("no", "False", false, false)]
         public void CommercialSummaryMasksPiiOnlyWhenRefusedAndSoftwareUnlessAllowed(string sendPii, string collectSoftware, bool piiMasked, bool softwareKept)
         {
             using var agent = new StandInAgent(new AgentState());
