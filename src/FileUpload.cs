@@ -869,11 +869,12 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 _logger.Info("Uploading failed collection");
                 // The retry job is unregistered first and registered again only if some upload
                 // still fails, so the daily schedule stops once everything is uploaded.
-                Scheduler.UnRegisterAsync("UploadFailedCollections");
+                Scheduler.UnRegisterAsync("UploadFailedCollections").ConfigureAwait(false).GetAwaiter().GetResult();
                 // Only failed uploads that never received a FusId and were last modified more than
                 // 24 hours ago are retried. Newer failures wait for a later run of this event.
                 var uploadData = DataStore.GetFileUploadDetails().Where(x => x.UploadStatus == EUploadStatus.Fail && string.IsNullOrEmpty(x.FusId) && x.ModifiedDate.AddHours(24) < DateTime.Now);
-                bool retryNeeded = false;
+                // Failures too new for this run keep the retry job for a later run.
+                bool retryNeeded = DataStore.GetFileUploadDetails().Any(x => x.UploadStatus == EUploadStatus.Fail && string.IsNullOrEmpty(x.FusId) && x.ModifiedDate.AddHours(24) >= DateTime.Now);
                 foreach (var filedetails in uploadData)
                 {
                     FusDetails result;

@@ -524,10 +524,11 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 {
                     return true;
                 }
-                var scope = new System.Management.ManagementObjectSearcher(wmiQuery.ToString());
+                using var scope = new System.Management.ManagementObjectSearcher(wmiQuery.ToString());
                 string dtime = string.Empty;
 
-                foreach (System.Management.ManagementBaseObject queryResult in scope.Get())
+                using var queryResults = scope.Get();
+                foreach (System.Management.ManagementBaseObject queryResult in queryResults)
                 {
                     dtime = Convert.ToString(queryResult);
                 }

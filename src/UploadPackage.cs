@@ -124,10 +124,9 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
         /// <param name="clickFeedLogDir"></param>
         private static bool ClickFeedPackages(bool isLogFileRequired, string clickFeedLogDir, string clikFeedPath, string driverPath, string microSurveyPath, string Clickfeed)
         {
-            // GetFiles throws if the folder is missing. The caller only guarantees that one of the
-            // click-stream and driver folders exists, so a missing one surfaces as an exception
-            // caught in CreateClickFeedPackage.
-            var clickFeedLogFiles = new DirectoryInfo(clikFeedPath).GetFiles("*.txt");
+            // The caller only guarantees that one of the click-stream and driver folders exists,
+            // so a missing one gives no files.
+            var clickFeedLogFiles = Directory.Exists(clikFeedPath) ? new DirectoryInfo(clikFeedPath).GetFiles("*.txt") : null;
             if (clickFeedLogFiles != null && clickFeedLogFiles.Length > 0)
             {
                 clickFeedLogFiles?.Where(clikFeedLogFile => clikFeedLogFile != null).ToList().ForEach(clikFeedLogFile =>
@@ -136,7 +135,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 });
                 isLogFileRequired = true;
             }
-            var driverLogFiles = new DirectoryInfo(driverPath).GetFiles("*.txt");
+            var driverLogFiles = Directory.Exists(driverPath) ? new DirectoryInfo(driverPath).GetFiles("*.txt") : null;
             if (driverLogFiles != null && driverLogFiles.Length > 0)
             {
                 driverLogFiles?.Where(driverLogFile => driverLogFile != null).ToList().ForEach(driverLogFile =>
@@ -164,10 +163,10 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                                                       .OrderByDescending(f => f.CreationTime)
                                                       .FirstOrDefault();
                 var microSurveyLogFiles = new DirectoryInfo(microSurveyPath).GetFiles("*.json");
-                // With no earlier zip, the first survey file becomes the cut-off. Only files
-                // created no earlier than that one are copied.
+                // With no earlier zip, the oldest survey file becomes the cut-off, so every file
+                // is copied.
                 if (latestclickfeed == null && microSurveyLogFiles.Length > 0)
-                    latestclickfeed = new FileInfo(microSurveyLogFiles.First().FullName);
+                    latestclickfeed = new FileInfo(microSurveyLogFiles.OrderBy(f => f.CreationTime).First().FullName);
                 if (microSurveyLogFiles != null && microSurveyLogFiles.Length > 0)
                 {
                     // When latestclickfeed is null, the lifted comparison with null is false, so
@@ -213,7 +212,8 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                     File.Copy($"{oobeDataPath}\\userdata.blob", Path.Combine(rootDir, "userdata.blob"));
                     File.Copy($"{oobeDataPath}\\sessionkey.blob", Path.Combine(rootDir, "sessionkey.blob"));
                     File.Copy($"{oobeDataPath}\\pubkey.blob", Path.Combine(rootDir, "pubkey.blob"));
-                    File.Copy($"{oobeDataPath}\\userchoices.xml", Path.Combine(rootDir, "userchoices.xml"));
+                    if (File.Exists($"{oobeDataPath}\\userchoices.xml"))
+                        File.Copy($"{oobeDataPath}\\userchoices.xml", Path.Combine(rootDir, "userchoices.xml"));
                 }
                 else
                 {

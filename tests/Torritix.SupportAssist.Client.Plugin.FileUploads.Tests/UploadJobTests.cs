@@ -112,6 +112,12 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
             Assert.Equal("SAAnalytics/Periodic", AgentFixture.Headers(_fixture.Received("clickstream").Last())["UploadType"]);
             Assert.Empty(Directory.GetFiles(clickData, "*", SearchOption.AllDirectories));
             Assert.All(_fixture.Records, x => Assert.Equal((EUploadFileType.ClickFeed, EUploadStatus.Success), (x.FileType, x.UploadStatus)));
+
+            AgentFixture.NextSecond();
+            Directory.Delete(Path.Combine(clickData, "Driver"));
+            File.WriteAllText(Path.Combine(clickData, "ClickStream", "clickstream_20261215.txt"), "click");
+            Assert.True((await Plugin.UploadClickFeedAsync(EUploadType.Regular)).Status);
+            Assert.Contains("ClickStream/clickstream_20261215.txt", AgentFixture.ZipEntries(_fixture.Received("clickstream").Last()));
         }
 
         [Fact]
@@ -123,6 +129,11 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
             var headers = AgentFixture.Headers(folder);
             Assert.Equal(("SAA/OOBE", "API-sit-oobe-key", "2026-01-12T09:30:00.000Z"), (headers["UploadType"], headers["AuthToken"], headers["bootDate"]));
             Assert.Superset(new HashSet<string> { "userdata.blob", "sessionkey.blob", "pubkey.blob", "userchoices.xml" }, AgentFixture.ZipEntries(folder).ToHashSet());
+
+            AgentFixture.NextSecond();
+            File.Delete(Path.Combine(_fixture.State.DataFolder, "oobe", "info\\userchoices.xml"));
+            Assert.True(await Plugin.UploadOobeCollectionsAsync());
+            Assert.DoesNotContain("userchoices.xml", AgentFixture.ZipEntries(_fixture.Received("oobe").Last()));
         }
 
         [Fact]
@@ -233,13 +244,19 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
             Assert.Equal(EUploadStatus.Fail, Assert.Single(_fixture.Records).UploadStatus);
             Assert.Empty(_fixture.Received("collections"));
             _fixture.Sql("UPDATE FileUploadDetails SET ModifiedTime = @time", ("@time", DateTimeOffset.UtcNow.AddDays(-2).ToUnixTimeSeconds()));
+            AgentFixture.NextSecond();
+            _fixture.State.DeviceDetails.ServiceTag = string.Empty;
+            FusDetails newFailure = await Plugin.UploadCollectionsAsync(EUploadType.Optimization);
+            _fixture.State.DeviceDetails.ServiceTag = serviceTag;
 
             _fixture.Agent.RaiseEvent("UploadFailedCollections");
 
-            var record = Assert.Single(_fixture.Records);
+            var record = _fixture.Records.Single(x => x.FileName == failed.FileName);
             string folder = Assert.Single(_fixture.Received("collections"));
-            Assert.Equal((EUploadStatus.Success, failed.FileName), (record.UploadStatus, record.FileName));
+            Assert.Equal(EUploadStatus.Success, record.UploadStatus);
             Assert.EndsWith("_" + record.FusId, folder);
+            Assert.Equal(EUploadStatus.Fail, _fixture.Records.Single(x => x.FileName == newFailure.FileName).UploadStatus);
+            Assert.Contains("UploadFailedCollections", _fixture.Agent.Scheduler.Jobs.Keys);
         }
 
         [Fact]
