@@ -1369,9 +1369,8 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 uploadInfo.CustomerContact = GetAnonymousContact();
             }
 
-            // If no registration details are stored, this dereference throws. The exception is
-            // caught by the calling upload method, which then returns an empty failed result.
-            uploadInfo.RegId = registration.RegistrationId;
+            // Debug logs may be sent before any registration is stored; they go without a RegId.
+            uploadInfo.RegId = registration?.RegistrationId;
             uploadInfo.UploadTypeFlow = uploadType;
             return uploadInfo;
         }

@@ -152,6 +152,12 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads.Tests
             Assert.Equal("DdvCrashDump", AgentFixture.Headers(folder)["DebugType"]);
             Assert.Contains("DupLogs/dup.log", AgentFixture.ZipEntries(folder));
             Assert.Equal(EUploadFileType.DebugLogs, Assert.Single(_fixture.Records).FileType);
+
+            AgentFixture.NextSecond();
+            _fixture.State.Registration = null;
+            request[0].IsRegistrationFailure = true;
+            Assert.True((await Plugin.UploadDebugLogsAsync(request)).Status);
+            Assert.Equal("RegistrationFailure", AgentFixture.Headers(_fixture.Received("logs").Last())["DebugType"]);
         }
 
         [Fact]
