@@ -126,7 +126,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
         {
             // The caller only guarantees that one of the click-stream and driver folders exists,
             // so a missing one gives no files.
-            var clickFeedLogFiles = Directory.Exists(clikFeedPath) ? new DirectoryInfo(clikFeedPath).GetFiles("*.txt") : null;
+            var clickFeedLogFiles = Utilities.DirectoryUtility.GetFileInfos(clikFeedPath, "*.txt").ToArray();
             if (clickFeedLogFiles != null && clickFeedLogFiles.Length > 0)
             {
                 clickFeedLogFiles?.Where(clikFeedLogFile => clikFeedLogFile != null).ToList().ForEach(clikFeedLogFile =>
@@ -135,7 +135,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 });
                 isLogFileRequired = true;
             }
-            var driverLogFiles = Directory.Exists(driverPath) ? new DirectoryInfo(driverPath).GetFiles("*.txt") : null;
+            var driverLogFiles = Utilities.DirectoryUtility.GetFileInfos(driverPath, "*.txt").ToArray();
             if (driverLogFiles != null && driverLogFiles.Length > 0)
             {
                 driverLogFiles?.Where(driverLogFile => driverLogFile != null).ToList().ForEach(driverLogFile =>
