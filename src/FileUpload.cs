@@ -974,8 +974,8 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
             {
                 { "AuthToken","API-"+ api_key },
                 { "DeviceID", deviceDetails.ServiceTag},
-                { "DeviceIDType", "Servicetag" },
-                { "UploadType", "ClientInfo/OnDemand" },
+                { "DeviceIDType", FileUploadConstant.ServiceTag },
+                { "UploadType", FileUploadConstant.FileUploadTypeClientInfo },
                 { "ClientVersion", installDetails.Version },
                 { "SubClientType", projectType.ToString().ToUpperInvariant() },
                 { "UploadReason", uploadReason.ToString() }
@@ -1074,13 +1074,13 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 switch (uploadInfo.UploadTypeFlow)
                 {
                     case EUploadType.Periodic:
-                        uploadInfo.UploadType = "SAAnalytics/Periodic";
+                        uploadInfo.UploadType = FileUploadConstant.ClickStreamFileUploadTypeLog;
                         break;
                     case EUploadType.User:
-                        uploadInfo.UploadType = "SAAnalytics/OnDemand";
+                        uploadInfo.UploadType = FileUploadConstant.ClickStreamFileUploadTypeAlert;
                         break;
                     case EUploadType.Regular:
-                        uploadInfo.UploadType = "SAAnalytics/RemoteAction";
+                        uploadInfo.UploadType = FileUploadConstant.ClickStreamFileUploadTypeRemoteAction;
                         break;
                 }
 
@@ -1151,25 +1151,25 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 switch (uploadInfo.UploadTypeFlow)
                 {
                     case EUploadType.Periodic:
-                        uploadInfo.UploadType = "SAA/Periodic";
+                        uploadInfo.UploadType = FileUploadConstant.FileUploadTypeLog;
                         break;
                     case EUploadType.User:
-                        uploadInfo.UploadType = "SAA/OnDemand";
+                        uploadInfo.UploadType = FileUploadConstant.FileUploadTypeAlert;
                         break;
                     case EUploadType.DebugLogs:
-                        uploadInfo.UploadType = "SAA/DebugLogs";
+                        uploadInfo.UploadType = FileUploadConstant.DebugLogsType;
                         break;
                     case EUploadType.Regular:
-                        uploadInfo.UploadType = "SAA/RemoteAction";
+                        uploadInfo.UploadType = FileUploadConstant.FileUploadTypeRemoteAction;
                         break;
                     case EUploadType.FullSysInfo:
-                        uploadInfo.UploadType = "SAA/FullSysInfo";
+                        uploadInfo.UploadType = FileUploadConstant.FullSysInfoType;
                         break;
                     case EUploadType.Optimization:
-                        uploadInfo.UploadType = "SAA/AutoFix";
+                        uploadInfo.UploadType = FileUploadConstant.AutofixType;
                         break;
                     case EUploadType.Oobe:
-                        uploadInfo.UploadType = "SAA/OOBE";
+                        uploadInfo.UploadType = FileUploadConstant.Oobe;
                         break;
                 }
 
@@ -1187,10 +1187,10 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                     // Periodic, User and Regular, falls back to the collection key.
                     string api_key = uploadInfo.UploadType switch
                     {
-                        "SAA/DebugLogs" => _fileUploadKeyProvider.GetGeneratedKeyDebugLog(installDetails?.Build),
-                        "SAA/FullSysInfo" => _fileUploadKeyProvider.GetGeneratedKeyFullSysInfo(installDetails?.Build),
-                        "SAA/AutoFix" => _fileUploadKeyProvider.GetGeneratedKeyAutoFix(installDetails?.Build),
-                        "SAA/OOBE" => _fileUploadKeyProvider.GetGeneratedKeyOobe(installDetails?.Build),
+                        FileUploadConstant.DebugLogsType => _fileUploadKeyProvider.GetGeneratedKeyDebugLog(installDetails?.Build),
+                        FileUploadConstant.FullSysInfoType => _fileUploadKeyProvider.GetGeneratedKeyFullSysInfo(installDetails?.Build),
+                        FileUploadConstant.AutofixType => _fileUploadKeyProvider.GetGeneratedKeyAutoFix(installDetails?.Build),
+                        FileUploadConstant.Oobe => _fileUploadKeyProvider.GetGeneratedKeyOobe(installDetails?.Build),
                         _ => _fileUploadKeyProvider.GetGeneratedKeyCollection(installDetails?.Build),
                     };
 
@@ -1249,7 +1249,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
 
             var headers = new Dictionary<string, string>();
             headers.Add("DeviceID", requestInfo?.DeviceDetails?.ServiceTag);
-            headers.Add("DeviceIDType", "Servicetag");
+            headers.Add("DeviceIDType", FileUploadConstant.ServiceTag);
             // The prefix depends on whether AccessToken holds a user token or a generated key. It
             // must be read from IsAnonymousUpload as set by the caller for this same request.
             var authTokenPrefix = _uploadHelper.GetAuthTokenPrefix(IsAnonymousUpload);
@@ -1266,7 +1266,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
             headers.Add("ContactName", HttpUtility.HtmlEncode(GetAsciiFormattedValue(contactName)));
             headers.Add("clientRegId", requestInfo?.RegId);
 
-            if (requestInfo?.UploadType == "SAA/DebugLogs")
+            if (requestInfo?.UploadType == FileUploadConstant.DebugLogsType)
             {
                 // DebugHeaderType is instance state set by UploadDebugLogsAsync just before the
                 // upload. A debug log upload coming from elsewhere, such as the failed-upload
@@ -1274,7 +1274,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 headers.Add("DebugType", DebugHeaderType);
             }
 
-            if (requestInfo?.UploadType == "SAA/OOBE")
+            if (requestInfo?.UploadType == FileUploadConstant.Oobe)
             {
                 var bootDateString = requestInfo?.DeviceDetails?.FirstBootDate;
                 if (bootDateString != null)
@@ -1286,7 +1286,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                     headers.Add("bootDate", settedKind.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                 }
             }
-            if (requestInfo?.UploadType == "SAA/FullSysInfo")
+            if (requestInfo?.UploadType == FileUploadConstant.FullSysInfoType)
             {
                 // A PATCH upload refers back to the last full upload by its FusId. If that lookup
                 // throws, the header is still sent with a null value instead of the upload being

@@ -380,7 +380,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
 
             if (Directory.Exists(programDataDDVDir))
             {
-                DDVFiles = from f in DirectoryUtility.GetFileInfos(programDataDDVDir, "*DCSA*.xml")
+                DDVFiles = from f in DirectoryUtility.GetFileInfos(programDataDDVDir, HeartBeatConstants.SummaryFilesExpression)
                            .Where(x => !x.Name.Split('_').Contains("Alerts"))
                            orderby f.CreationTime descending
                            select f;
@@ -664,7 +664,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 else
                 {
                     CreateBasicMetaMessages();
-                    Status = "Informational";
+                    Status = HeartBeatConstants.statusInformation;
                     _logger.Debug($"Inside CreateJsonHeartBeat -  Number of Alerts is {hbRequestDetails?.Alerts?.Count}");
                     CreateAlert();
 
@@ -676,7 +676,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
 
                     if (driveFreeSpace < 10)
                     {
-                        Description.Add("Low System Disk Space");
+                        Description.Add(HeartBeatConstants.descrLowDiskSpace);
                     }
 
                     ComputeAllUasage();
@@ -733,8 +733,8 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
             {
                 if (Description.Count == 0)
                 {
-                    Status = "Informational";
-                    Description.Add("No Failures detected");
+                    Status = HeartBeatConstants.statusInformation;
+                    Description.Add(HeartBeatConstants.descrNoFail);
                 }
             }
         }
@@ -757,12 +757,12 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 // keeps only its Source field.
                 if (alert.EventSource.Equals("DDV"))
                 {
-                    ((IDictionary<string, object>)((IDictionary<string, object>)Message.Information)[aler]).Add("Type", "PredictiveFailure");
+                    ((IDictionary<string, object>)((IDictionary<string, object>)Message.Information)[aler]).Add("Type", HeartBeatConstants.predictiveFailure);
 
                 }
                 else
                 {
-                    ((IDictionary<string, object>)((IDictionary<string, object>)Message.Information)[aler]).Add("Type", "DiagnosticsFailure");
+                    ((IDictionary<string, object>)((IDictionary<string, object>)Message.Information)[aler]).Add("Type", HeartBeatConstants.diagnosticsFailure);
                 }
 
                 if (!string.IsNullOrEmpty(alert.Commodity))
@@ -771,7 +771,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                     // heartbeat as critical, whatever their own severity.
                     if (alert.Commodity.Equals("SSD") || alert.Commodity.Equals("HardDrive") || alert.Commodity.Equals("Battery") || alert.Commodity.Equals("Memory"))
                     {
-                        ((IDictionary<string, object>)((IDictionary<string, object>)Message.Information)[aler]).Add("Status", "Error");
+                        ((IDictionary<string, object>)((IDictionary<string, object>)Message.Information)[aler]).Add("Status", HeartBeatConstants.statusError);
                         HasCriticalAlert = true;
                     }
                     else
@@ -801,13 +801,13 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
             {
                 if (IsEnabled)
                 {
-                    Status = "Warning";
-                    Description.Add("Hardware Failure detected");
+                    Status = HeartBeatConstants.statusWarning;
+                    Description.Add(HeartBeatConstants.descrHwFailure);
                 }
                 else
                 {
-                    Status = "Informational";
-                    Description.Add("Informational");
+                    Status = HeartBeatConstants.statusInformation;
+                    Description.Add(HeartBeatConstants.statusInformation);
                 }
             }
             if (bsodCount > 0)
@@ -821,13 +821,13 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 _logger.Debug("Inside CreateJsonHeartBeat -  Hardware failure detected");
                 if (IsEnabled)
                 {
-                    Status = "Error";
-                    Description.Add("Critical Hardware Failure detected");
+                    Status = HeartBeatConstants.statusError;
+                    Description.Add(HeartBeatConstants.descrCrHwFailure);
                 }
                 else
                 {
-                    Status = "Informational";
-                    Description.Add("Informational");
+                    Status = HeartBeatConstants.statusInformation;
+                    Description.Add(HeartBeatConstants.statusInformation);
                 }
             }
             else
@@ -835,7 +835,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 if (bsodCount > 3)
                 {
                     _logger.Debug($"Inside CreateJsonHeartBeat -  BSOD Count since last heart beat is {bsodCount}");
-                    Status = "Warning";
+                    Status = HeartBeatConstants.statusWarning;
                 }
             }
         }
@@ -854,7 +854,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
             Message.MetaData.UTCDate = DateTime.UtcNow;
             Message.MetaData.EULA = true;
             Message.MetaData.InstallID = hbRequestDetails.DeviceDetails.InstallID;
-            Message.MetaData.ClientType = "SAAGENT";
+            Message.MetaData.ClientType = HeartBeatConstants.ClientType;
             var projectType = Extention.GetAsyncResult(CentralDataStore.GetSubClientTypeAsync());
             Message.MetaData.ClientSubType = Convert.ToString(projectType);
             Message.MetaData.BIOSVersion = hbRequestDetails.DeviceDetails.BiosVersion;
@@ -882,7 +882,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                     Message.Information.HighMemUsage = memUsage;
                     if (memUsage > 80)
                     {
-                        Description.Add("High Memory Usage");
+                        Description.Add(HeartBeatConstants.descrHighMemUsage);
                     }
                 }
 
@@ -892,7 +892,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                     Message.Information.HighCPUUsage = cpuUsage;
                     if (cpuUsage > 80)
                     {
-                        Description.Add("High CPU Usage");
+                        Description.Add(HeartBeatConstants.descrCPUUsage);
                     }
                 }
             }
@@ -915,7 +915,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 // are "Not Detected".
                 if (!antiVirusStatus.Contains("Not") || !antiMalwareStatus.Contains("Not"))
                 {
-                    Status = "Warning";
+                    Status = HeartBeatConstants.statusWarning;
                 }
                 Description.Add(string.Format("Virus was {0} and Spyware was {1}", antiVirusStatus, antiMalwareStatus));
             }
@@ -931,13 +931,13 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
             switch (Severity)
             {
                 case ESeverity.Warning:
-                    severity = "Error";
+                    severity = HeartBeatConstants.statusError;
                     break;
                 case ESeverity.Minor:
-                    severity = "Warning";
+                    severity = HeartBeatConstants.statusWarning;
                     break;
                 default:
-                    severity = "Informational";
+                    severity = HeartBeatConstants.statusInformation;
                     break;
             }
             _logger.Debug("Severity is executed");
@@ -1068,16 +1068,16 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
         /// </summary>
         private string ComputeSoftwareVirusScanStatus(List<ScanResult> softwareScanDetails)
         {
-            var antiVirusStatus = "Not Detected";
+            var antiVirusStatus = HeartBeatConstants.scanStatusNotDetected;
             foreach (var scanDetail in softwareScanDetails)
             {
                 if (scanDetail.FinalResult.Contains("COMPLETE") && scanDetail.VirusDetected > 0)
                 {
-                    antiVirusStatus = "Detected";
+                    antiVirusStatus = HeartBeatConstants.scanStatusDetected;
 
                     if (scanDetail.VirusDeleted == scanDetail.VirusDetected)
                     {
-                        antiVirusStatus = "Detected & Cleaned";
+                        antiVirusStatus = HeartBeatConstants.scanStatusDetectedCleaned;
                     }
                 }
             }
@@ -1087,16 +1087,16 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
 
         private string ComputeSoftwareMalwareScanStatus(List<ScanResult> softwareScanDetails)
         {
-            var antiMalwareStatus = "Not Detected";
+            var antiMalwareStatus = HeartBeatConstants.scanStatusNotDetected;
             foreach (var scanDetail in softwareScanDetails)
             {
                 if (scanDetail.FinalResult.Contains("COMPLETE") && scanDetail.SpywareDetected > 0)
                 {
-                    antiMalwareStatus = "Detected";
+                    antiMalwareStatus = HeartBeatConstants.scanStatusDetected;
 
                     if (scanDetail.SpywareDeleted == scanDetail.SpywareDetected)
                     {
-                        antiMalwareStatus = "Detected & Cleaned";
+                        antiMalwareStatus = HeartBeatConstants.scanStatusDetectedCleaned;
                     }
                 }
             }

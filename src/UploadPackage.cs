@@ -1037,7 +1037,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                     registerDetails.Add(MetaDataJson.EULA.ToString(), Convert.ToString(string.IsNullOrEmpty(isEulaAccepted) || Convert.ToBoolean(isEulaAccepted)));
                     registerDetails.Add(MetaDataJson.Entitlement.ToString(), warrantyConfig.Status.ToString());
                     registerDetails.Add(MetaDataJson.Registered.ToString(), isUserRegistered.ToString());
-                    registerDetails.Add(MetaDataJson.ClientType.ToString(), "SAAGENT");
+                    registerDetails.Add(MetaDataJson.ClientType.ToString(), HeartBeatConstants.ClientType);
                     registerDetails.Add(MetaDataJson.Date.ToString(), batchId);
                     registerDetails.Add(MetaDataJson.CustomerFilePresent.ToString(), customerFilePresent.ToString());
                     // An unset config source falls back to the Torritix source type.
@@ -1427,7 +1427,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 // Names are split on '_', and any file with a segment exactly equal to "Alerts" is
                 // excluded. "A_DCSA_Alerts_1.xml" is skipped and "A_DCSA_Summary.xml" is kept. An
                 // empty string is returned when nothing matches or the lookup throws.
-                var fileInfo = DirectoryUtility.GetFileInfos(ddvDataPath, "*DCSA*.xml").Where(x => !x.Name.Split('_').Contains("Alerts")).OrderByDescending(f => f.CreationTime)
+                var fileInfo = DirectoryUtility.GetFileInfos(ddvDataPath, HeartBeatConstants.SummaryFilesExpression).Where(x => !x.Name.Split('_').Contains("Alerts")).OrderByDescending(f => f.CreationTime)
                                                                                                 .FirstOrDefault();
                 return fileInfo != null ? fileInfo.FullName : string.Empty;
             }
@@ -1763,7 +1763,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
             {
                 _logger.Debug("execution started AppendArchiveDDVDataToPackage");
                 var latestddvAlertFiles = DirectoryUtility.GetFileInfos(ddvPath, AlertFilesExpression).OrderByDescending(f => f.CreationTime);
-                var latestDdvSummaryFiles = DirectoryUtility.GetFileInfos(ddvPath, "*DCSA*.xml").Where(x => !x.Name.Split('_').Contains("Alerts")).OrderByDescending(f => f.CreationTime);
+                var latestDdvSummaryFiles = DirectoryUtility.GetFileInfos(ddvPath, HeartBeatConstants.SummaryFilesExpression).Where(x => !x.Name.Split('_').Contains("Alerts")).OrderByDescending(f => f.CreationTime);
                 var ddvArchiveDir = Path.Combine(Path.Combine(rootDir, "DDV"), "Archive");
                 Utilities.DirectoryUtility.CreateDirectory(ddvArchiveDir);
                 var latestSummaryfile = GetLatestDDVSummaryFile(ddvPath);
