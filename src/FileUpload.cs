@@ -1276,14 +1276,14 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
 
             if (requestInfo?.UploadType == FileUploadConstant.Oobe)
             {
-                var bootDateString = requestInfo?.DeviceDetails?.FirstBootDate;
-                if (bootDateString != null)
+                var bootDate = requestInfo?.DeviceDetails?.FirstBootDate;
+                if (bootDate != null)
                 {
                     // FirstBootDate is re-tagged as UTC without converting it, so its clock value
                     // is sent unchanged with a Z suffix. For example, 2020-01-02 10:00 local
                     // becomes "2020-01-02T10:00:00.000Z".
-                    var settedKind = new DateTime(((DateTime)bootDateString).Ticks, DateTimeKind.Utc);
-                    headers.Add("bootDate", settedKind.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
+                    var bootDateUtc = new DateTime(((DateTime)bootDate).Ticks, DateTimeKind.Utc);
+                    headers.Add("bootDate", bootDateUtc.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
                 }
             }
             if (requestInfo?.UploadType == FileUploadConstant.FullSysInfoType)
@@ -1314,7 +1314,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
             // Header values must be ASCII. A value containing any character above 0x7F is sent
             // whole as Base64 of its UTF-8 bytes, so "José" becomes "Sm9zw6k=", while pure-ASCII
             // values pass through unchanged. Null and empty values are returned as they are.
-            if (!string.IsNullOrEmpty(value) && RegExp().IsMatch(value))
+            if (!string.IsNullOrEmpty(value) && NonAsciiRegex().IsMatch(value))
             {
                 value = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(value));
             }
@@ -1789,8 +1789,8 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
         {
             // Uploads are allowed only when the EnableEsupport setting parses as true. A missing
             // or unparseable value defaults to false and blocks the upload.
-            bool _privacySetting = ExtensionUtility.GetBoolValueFromString(CentralDataStore.GetAppSettingsValueAsync(EAppSetting.EnableEsupport).ConfigureAwait(false).GetAwaiter().GetResult(), false);
-            if (!_privacySetting)
+            bool privacySetting = ExtensionUtility.GetBoolValueFromString(CentralDataStore.GetAppSettingsValueAsync(EAppSetting.EnableEsupport).ConfigureAwait(false).GetAwaiter().GetResult(), false);
+            if (!privacySetting)
             {
                 _logger.Info("Privacy setting is false for File upload");
 
@@ -1802,7 +1802,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
         }
 
         [GeneratedRegex("[^\\x00-\\x7F]")]
-        private static partial Regex RegExp();
+        private static partial Regex NonAsciiRegex();
         #endregion
     }
 }

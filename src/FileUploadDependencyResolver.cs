@@ -104,10 +104,10 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
 
                 // The consumer or business decision must be made before the container is built,
                 // because only one IUploadHelper is registered.
-                var _compositeClientService = _pluginResolver?.GetInternalPlugin(agent, typeof(ICentralDataStore)) as ICentralDataStore;
+                var centralDataStore = _pluginResolver?.GetInternalPlugin(agent, typeof(ICentralDataStore)) as ICentralDataStore;
                 // Waits synchronously for the sub-client type. If the plugin or its result is
                 // null, consumer handling is used.
-                if ((_compositeClientService?.GetSubClientTypeAsync().GetAsyncResult() ?? EProjectType.Consumer) == EProjectType.Consumer)
+                if ((centralDataStore?.GetSubClientTypeAsync().GetAsyncResult() ?? EProjectType.Consumer) == EProjectType.Consumer)
                 {
                     serviceCollection.AddSingleton<IUploadHelper, ConsumerUploadHelper>();
                 }

@@ -69,10 +69,10 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
             _fileUploadKeyProvider = serviceProvider.GetService<IFileUploadKeyProvider>();
             _certificateUtility = serviceProvider.GetService<ICertificateUtility>();
 
-            var encryptDeCryptDeselect = serviceProvider.GetService<IEncryptionDecryption>();
+            var encryptionDecryption = serviceProvider.GetService<IEncryptionDecryption>();
             var configuration = serviceProvider.GetServices<IConfigurationRoot>().FirstOrDefault();
 
-            _url = encryptDeCryptDeselect.DecryptString(configuration?["HeartBeatServerUrl"], _fileUploadKeyProvider.GetRestClientKey());
+            _url = encryptionDecryption.DecryptString(configuration?["HeartBeatServerUrl"], _fileUploadKeyProvider.GetRestClientKey());
         }
 
         /// <summary>
@@ -288,7 +288,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
 
             var installDetails = await CentralDataStore.GetInstallDetailsAsync().ConfigureAwait(false);
             var token = _fileUploadKeyProvider.GetGeneratedHBKey(installDetails?.Build);
-            var _apiKey = _fileUploadKeyProvider.GetHeartBeatETorritixApiKey(installDetails?.Build);
+            var apiKey = _fileUploadKeyProvider.GetHeartBeatETorritixApiKey(installDetails?.Build);
 
             var subClientType = Extention.GetAsyncResult(CentralDataStore.GetSubClientTypeAsync());
             Dictionary<string, string> headerParams = new Dictionary<string, string>
@@ -300,7 +300,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
 
             Dictionary<string, string> addHeaderParams = new Dictionary<string, string>
             {
-                { "apikey", _apiKey },
+                { "apikey", apiKey },
                 { "Token", token }
             };
 
@@ -375,7 +375,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
         /// </summary>
         private DMSA.DCSA_Summary_Log DdvSummaryDetails(string programDataDDVDir)
         {
-            DMSA.DCSA_Summary_Log XdcsImportExport = null;
+            DMSA.DCSA_Summary_Log ddvSummary = null;
             IOrderedEnumerable<FileInfo> DDVFiles = null;
 
             if (Directory.Exists(programDataDDVDir))
@@ -393,9 +393,9 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 _logger.Debug("Getting Device Details from DDV");
                 // FullName is already absolute, so Path.Combine returns it as is and ignores the
                 // directory part.
-                XdcsImportExport = DdvSummaryInfo.ReadSupportAssistAgentSoftwareBundle(Path.Combine(programDataDDVDir, ddvxmlpath));
+                ddvSummary = DdvSummaryInfo.ReadSupportAssistAgentSoftwareBundle(Path.Combine(programDataDDVDir, ddvxmlpath));
             }
-            return XdcsImportExport;
+            return ddvSummary;
         }
 
         /// <summary>
@@ -524,16 +524,16 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 {
                     return true;
                 }
-                using var scope = new System.Management.ManagementObjectSearcher(wmiQuery.ToString());
-                string dtime = string.Empty;
+                using var searcher = new System.Management.ManagementObjectSearcher(wmiQuery.ToString());
+                string queryValue = string.Empty;
 
-                using var queryResults = scope.Get();
+                using var queryResults = searcher.Get();
                 foreach (System.Management.ManagementBaseObject queryResult in queryResults)
                 {
-                    dtime = Convert.ToString(queryResult);
+                    queryValue = Convert.ToString(queryResult);
                 }
 
-                if (!string.IsNullOrEmpty(dtime))
+                if (!string.IsNullOrEmpty(queryValue))
                 {
                     return true;
                 }
@@ -746,23 +746,23 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 // The key is the commodity, or "Other" when it is empty, then a dash, then the
                 // trap ID and event ID joined with no separator. Alerts that share a key overwrite
                 // the earlier entry.
-                var aler = string.Format("{0}-{1}{2}",
+                var alertKey = string.Format("{0}-{1}{2}",
                                        string.IsNullOrEmpty(alert.Commodity) ? "Other" : alert.Commodity,
                                        alert.TrapId,
                                        alert.EventId);
-                _logger.Debug($"{"Inside CreateJsonHeartBeat -  Alert Information "}{aler}");
-                ((IDictionary<string, object>)Message.Information)[aler] = new ExpandoObject();
-                ((IDictionary<string, object>)((IDictionary<string, object>)Message.Information)[aler]).Add("Source", alert.EventSource);
+                _logger.Debug($"{"Inside CreateJsonHeartBeat -  Alert Information "}{alertKey}");
+                ((IDictionary<string, object>)Message.Information)[alertKey] = new ExpandoObject();
+                ((IDictionary<string, object>)((IDictionary<string, object>)Message.Information)[alertKey]).Add("Source", alert.EventSource);
                 // A null EventSource throws here. The exception is caught below, so that alert
                 // keeps only its Source field.
                 if (alert.EventSource.Equals("DDV"))
                 {
-                    ((IDictionary<string, object>)((IDictionary<string, object>)Message.Information)[aler]).Add("Type", HeartBeatConstants.predictiveFailure);
+                    ((IDictionary<string, object>)((IDictionary<string, object>)Message.Information)[alertKey]).Add("Type", HeartBeatConstants.predictiveFailure);
 
                 }
                 else
                 {
-                    ((IDictionary<string, object>)((IDictionary<string, object>)Message.Information)[aler]).Add("Type", HeartBeatConstants.diagnosticsFailure);
+                    ((IDictionary<string, object>)((IDictionary<string, object>)Message.Information)[alertKey]).Add("Type", HeartBeatConstants.diagnosticsFailure);
                 }
 
                 if (!string.IsNullOrEmpty(alert.Commodity))
@@ -771,17 +771,17 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                     // heartbeat as critical, whatever their own severity.
                     if (alert.Commodity.Equals("SSD") || alert.Commodity.Equals("HardDrive") || alert.Commodity.Equals("Battery") || alert.Commodity.Equals("Memory"))
                     {
-                        ((IDictionary<string, object>)((IDictionary<string, object>)Message.Information)[aler]).Add("Status", HeartBeatConstants.statusError);
+                        ((IDictionary<string, object>)((IDictionary<string, object>)Message.Information)[alertKey]).Add("Status", HeartBeatConstants.statusError);
                         HasCriticalAlert = true;
                     }
                     else
                     {
-                        ((IDictionary<string, object>)((IDictionary<string, object>)Message.Information)[aler]).Add("Status", Severity(alert.Severity));
+                        ((IDictionary<string, object>)((IDictionary<string, object>)Message.Information)[alertKey]).Add("Status", Severity(alert.Severity));
                     }
                 }
                 else
                 {
-                    ((IDictionary<string, object>)((IDictionary<string, object>)Message.Information)[aler]).Add("Status", Severity(alert.Severity));
+                    ((IDictionary<string, object>)((IDictionary<string, object>)Message.Information)[alertKey]).Add("Status", Severity(alert.Severity));
                 }
             }
             catch (Exception ex)
@@ -925,10 +925,10 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
         /// The mapping is shifted by one level. Warning maps to Error, Minor maps to Warning, and
         /// every other value maps to Informational.
         /// </summary>
-        private string Severity(ESeverity Severity)
+        private string Severity(ESeverity alertSeverity)
         {
             string severity = string.Empty;
-            switch (Severity)
+            switch (alertSeverity)
             {
                 case ESeverity.Warning:
                     severity = HeartBeatConstants.statusError;
@@ -957,7 +957,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
             if (ddvSummaryInfo.Hardware_Info != null)
             {
                 double systemExistingMem = (ddvSummaryInfo.Hardware_Info.System_RAM_GB * 1024);
-                availMem = SetHardwareInfo(ddvSummaryInfo);
+                availMem = ComputeAvailMem(ddvSummaryInfo);
 
                 usedMemPercen = ((systemExistingMem - availMem) / systemExistingMem) * 100;
             }
@@ -969,7 +969,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
         /// zero bucket decides the value, and it is 0 when none are zero. Example: if only the
         /// 768–1024 and above-3072 buckets are zero, the result is 3072.
         /// </summary>
-        private static double SetHardwareInfo(DMSA.DCSA_Summary_Log ddvSummaryInfo)
+        private static double ComputeAvailMem(DMSA.DCSA_Summary_Log ddvSummaryInfo)
         {
             double availMem = 0;
             if (ddvSummaryInfo.Hardware_Info.AvailMem_0_256MB_Pct == 0)

@@ -510,8 +510,8 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 FileUtility.CopyFile(fullSysInfoFilePath, targetPath);
                 // The copy in the reports folder is gzipped as a single file, not zipped as a
                 // folder.
-                var filingInfoZipFile = ZipUtility.GZipPackage(targetPath);
-                return new PackageResponse(batchId, filingInfoZipFile);
+                var fullSysInfoZipFile = ZipUtility.GZipPackage(targetPath);
+                return new PackageResponse(batchId, fullSysInfoZipFile);
             }
             catch (Exception ex)
             {
@@ -912,7 +912,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
             var relative = Path.DirectorySeparatorChar + fullPath.Substring(root.Length).TrimStart(Path.DirectorySeparatorChar);
             // Index 0 is required because a match found deeper in the path, such as
             // "\Users\x\ProgramData\Torritix\", must not grant access.
-            return PathRegex().Match(relative) is { Success: true, Index: 0 } || ProgramDataPathRegex().Match(relative) is { Success: true, Index: 0 };
+            return ProgramFilesPathRegex().Match(relative) is { Success: true, Index: 0 } || ProgramDataPathRegex().Match(relative) is { Success: true, Index: 0 };
         }
 
         private static void OsRecoveryLogs(DomainModel.InstallDetails installDetails, string rootDir)
@@ -968,7 +968,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
             }
         }
 
-        private static void CustomLogsInternal(string customFilePath, string customLog, string customLogs, string programDataDellpath)
+        private static void CustomLogsInternal(string customFilePath, string customLog, string customLogs, string root)
         {
             var customFilePathDirectory = Path.GetDirectoryName(customFilePath);
             var directoryExists = Directory.Exists(customFilePathDirectory);
@@ -1880,7 +1880,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
         /// The trailing separator is optional, so the folder name alone also matches.
         /// </summary>
         [GeneratedRegex("\\\\Program Files\\\\Torritix(\\\\)?", RegexOptions.IgnoreCase, "en-IN")]
-        private static partial Regex PathRegex();
+        private static partial Regex ProgramFilesPathRegex();
         [GeneratedRegex("\\\\ProgramData\\\\Torritix(\\\\)?", RegexOptions.IgnoreCase, "en-IN")]
         private static partial Regex ProgramDataPathRegex();
     }
