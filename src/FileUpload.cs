@@ -164,7 +164,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
             // Startup runs on a background task that is not awaited, so calls that arrive before
             // it finishes will find the dependencies still null. Errors are logged inside
             // OnFileUploadPluginStart.
-            var task = Task.Run(() =>
+            Task.Run(() =>
             {
                 OnFileUploadPluginStart();
             });
@@ -582,8 +582,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 var package = _uploadPackage.CreateDebugLogPackage(DebugLogs);
                 // The header type is worked out before the empty-zip check and stored on the
                 // instance for CreateHeaderAsync to read during the upload that follows.
-                string type = DebugLogType(DebugLogs, package.IseSupportDebugUpload);
-                DebugHeaderType = type;
+                DebugHeaderType = DebugLogType(DebugLogs, package.IseSupportDebugUpload);
                 if (string.IsNullOrEmpty(package.ZipFile))
                 {
                     _logger.Error("Zip file name is empty, during debug logs upload");
@@ -757,8 +756,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                     { "SubClientType", projectType.ToString().ToUpperInvariant() },
                     { "DeviceID", deviceDetails.ServiceTag }
                 };
-                var uri = ClientInfoServicesUrl;
-                var response = _restClient.PerformAction<object, ClientInfoResponse>(EHttpRestVerb.Post, uri, responseHeaders, messageBody, additionalHeaders, out _);
+                var response = _restClient.PerformAction<object, ClientInfoResponse>(EHttpRestVerb.Post, ClientInfoServicesUrl, responseHeaders, messageBody, additionalHeaders, out _);
                 if (response != null)
                 {
                     clientInfoWbService.ResponseMessage = response.Message;
@@ -833,8 +831,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                     { "SubClientType", projectType.ToString().ToUpperInvariant() },
                     { "DeviceID", deviceDetails.ServiceTag }
                 };
-                var uri = ClientInfoServicesUrl;
-                var response = _restClient.PerformAction<object, ClientInfoResponse>(EHttpRestVerb.Post, uri, responseHeaders, messageBody, additionalHeaders, out _);
+                var response = _restClient.PerformAction<object, ClientInfoResponse>(EHttpRestVerb.Post, ClientInfoServicesUrl, responseHeaders, messageBody, additionalHeaders, out _);
                 if (response != null)
                 {
                     clientInfoWbService.ResponseMessage = response.Message;
@@ -1409,7 +1406,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
             {
                 _logger.Info($"File Upload Response Code:{response.Code} with following message: {response.Message} and File Id: {response.Id} for uploadType: {uploadInfo.UploadType}");
 
-                result.FusId = Convert.ToString(response.Id);
+                result.FusId = response.Id;
                 result.StatusCode = response.Code;
                 result.Message = response.Message;
                 result.Status = true;

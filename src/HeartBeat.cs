@@ -284,7 +284,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
             var message = CreateJsonHeartBeat(hbRequestDetails, ddvSummaryInfo);
 
             var msgToPrint = JsonSerializer.Serialize(message);
-            _logger.Debug($"{"Inside SendHeartBeat - Message : "}{msgToPrint}");
+            _logger.Debug($"Inside SendHeartBeat - Message : {msgToPrint}");
 
             var installDetails = await CentralDataStore.GetInstallDetailsAsync().ConfigureAwait(false);
             var token = _fileUploadKeyProvider.GetGeneratedHBKey(installDetails?.Build);
@@ -417,7 +417,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
         {
             if (checkSumData.CatalogList != null && checkSumData.CatalogList.Count > 0)
             {
-                _logger.Debug($"checking for value for {string.Format(EDriverType.SupportAssist.ToString())} to check if Autoupgrade needs to be triggered");
+                _logger.Debug($"checking for value for {EDriverType.SupportAssist} to check if Autoupgrade needs to be triggered");
 
                 foreach (var cData in checkSumData.CatalogList)
                 {
@@ -428,13 +428,13 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                         // stored catalog checksum counts as a change.
                         if (!string.Equals(cData.CheckSum, oldCheckSum))
                         {
-                            _logger.Debug($"CheckSum is mismatch for { string.Format(EDriverType.SupportAssist.ToString())}, so starting the AutoUpgrade");
+                            _logger.Debug($"CheckSum is mismatch for {EDriverType.SupportAssist}, so starting the AutoUpgrade");
                             CheckForAutoUpdate(cData);
                             break;
                         }
                         else
                         {
-                            _logger.Debug($"CheckSum is match for { string.Format(EDriverType.SupportAssist.ToString())} so not checking for AutoUpgrade");
+                            _logger.Debug($"CheckSum is match for {EDriverType.SupportAssist} so not checking for AutoUpgrade");
                         }
                         break;
                     }
@@ -519,12 +519,12 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
         {
             try
             {
-                _logger.Debug($"GetWMIValue is called");
+                _logger.Debug("GetWMIValue is called");
                 if (wmiQuery.Equals("*"))
                 {
                     return true;
                 }
-                using var searcher = new System.Management.ManagementObjectSearcher(wmiQuery.ToString());
+                using var searcher = new System.Management.ManagementObjectSearcher(wmiQuery);
                 string queryValue = string.Empty;
 
                 using var queryResults = searcher.Get();
@@ -750,7 +750,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                                        string.IsNullOrEmpty(alert.Commodity) ? "Other" : alert.Commodity,
                                        alert.TrapId,
                                        alert.EventId);
-                _logger.Debug($"{"Inside CreateJsonHeartBeat -  Alert Information "}{alertKey}");
+                _logger.Debug($"Inside CreateJsonHeartBeat -  Alert Information {alertKey}");
                 ((IDictionary<string, object>)Message.Information)[alertKey] = new ExpandoObject();
                 ((IDictionary<string, object>)((IDictionary<string, object>)Message.Information)[alertKey]).Add("Source", alert.EventSource);
                 // A null EventSource throws here. The exception is caught below, so that alert
@@ -1058,7 +1058,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                     cpuUsage = 20;
                 }
             }
-            _logger.Debug($"ComputeCPUUsage is excuted");
+            _logger.Debug("ComputeCPUUsage is excuted");
             return cpuUsage;
         }
 
@@ -1081,7 +1081,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                     }
                 }
             }
-            _logger.Debug($"{"ComputeSoftwareVirusScanStatus is executed with status:"}{antiVirusStatus}");
+            _logger.Debug($"ComputeSoftwareVirusScanStatus is executed with status:{antiVirusStatus}");
             return antiVirusStatus;
         }
 
@@ -1100,7 +1100,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                     }
                 }
             }
-            _logger.Debug($"{"ComputeSoftwareMalwareScanStatus is executed with status: "}{antiMalwareStatus}");
+            _logger.Debug($"ComputeSoftwareMalwareScanStatus is executed with status: {antiMalwareStatus}");
             return antiMalwareStatus;
         }
     }

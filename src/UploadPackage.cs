@@ -469,7 +469,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
         {
             try
             {
-                using (var reader = new StreamReader(file.FullName.ToString()))
+                using (var reader = new StreamReader(file.FullName))
                 {
                     // The raw log JSON is embedded unchanged as the Details object. A null options
                     // argument means default serializer settings.
@@ -994,11 +994,10 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 return;
             }
 
-            var logPath = customFilePath;
             // Only the file name of the request is kept, so every custom log is placed flat in the
             // custom folder whatever its source depth.
             var logFile = Path.Combine(customLogs, Path.GetFileName(customLog));
-            FileUtility.CopyFile(logPath, logFile);
+            FileUtility.CopyFile(customFilePath, logFile);
         }
 
         /// <summary>
@@ -1200,7 +1199,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
                 }
                 var dishaDir = Path.Combine(rootDir, "Disha");
                 DirectoryUtility.CreateDirectory(dishaDir);
-                _logger.Info(dishaDir.ToString() + " created");
+                _logger.Info(dishaDir + " created");
                 // Existing files in the Disha folder are cleared only when both sources are named,
                 // so a partial call never wipes earlier copies.
                 if (!string.IsNullOrEmpty(sysInfoFileName) && !string.IsNullOrEmpty(diagsInfoFileName))
