@@ -346,7 +346,7 @@ namespace Torritix.SupportAssist.Client.Plugin.FileUploads
             // package folder.
             var isToolKitPresent = FileUtility.IsFileExists(Path.Combine(rootDirSoftware, "ToolKit")) || FileUtility.IsFileExists(DomainModel.FolderPath.GetToolKitLogs(programDataDir));
             var isCleanFilesPresent = FileUtility.IsFileExists(Path.Combine(rootDirSoftware, "CleanFiles"));
-            var isNetworkPresent = FileUtility.IsFileExists(Path.Combine(rootDirSoftware, "Network")); ;
+            var isNetworkPresent = FileUtility.IsFileExists(Path.Combine(rootDirSoftware, "Network"));
             var isPerformancePresent = FileUtility.IsFileExists(Path.Combine(rootDirSoftware, "Performance"));
             var isAvPresent = FileUtility.IsFileExists(Path.Combine(rootDirSoftware, "AV"));
             var isDiyPresent = FileUtility.IsFileExists(Path.Combine(rootDirSoftware, "DIY"));
